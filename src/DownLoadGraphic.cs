@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Threading;
@@ -59,7 +60,7 @@ namespace Setup
                 {
                     if (!CommonConst.IsDownloadMainProgramFile)
                     {
-                        this.StartingDownloadingMainProgram("http://downloads.example/download/downloadsetup.zip");
+                        this.StartingDownloadingMainProgram(ConfigurationManager.AppSettings["MainProgramUrl"]);
                         continue;
                     }
                     else if (CommonConst.IsDownloadMainProgramFile && !CommonConst.IsNetFrameWorkOk)
@@ -71,7 +72,7 @@ namespace Setup
                         }
                         if (!CommonConst.IsNetFrameWorkOk)
                         {
-                            this.StartingDownloadNetFramework("https://download.microsoft.com/download/9/5/A/95A9616B-7A37-4AF6-BC36-D6EA96C8DAAE/dotNetFx40_Full_x86_x64.exe");
+                            this.StartingDownloadNetFramework(ConfigurationManager.AppSettings["FrameworkUrl"]);
                         }
                         else
                         {
@@ -89,7 +90,7 @@ namespace Setup
                             CommonConst.IsInstalledVSTOok = CommonMethod.CheckInstalledVSTOOK();
                             if (!CommonConst.IsInstalledVSTOok)
                             {
-                                this.StartingDownloadingVSTO("https://download.microsoft.com/download/C/A/8/CA86DFA0-81F3-4568-875A-7E7A598D4C1C/vstor_redist.exe");
+                                this.StartingDownloadingVSTO(ConfigurationManager.AppSettings["VstoUrl"]);
                             }
                             else
                             {
