@@ -71,6 +71,7 @@ namespace Inst.Tests
                 drop = DropFirstAfter >= 0;
             }
             HttpListenerResponse response = context.Response;
+            response.KeepAlive = false;
             byte[] data;
             if (fail || !Files.TryGetValue(name, out data))
             {
