@@ -1,43 +1,15 @@
-using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Forms;
 
 namespace Setup
 {
     /// <summary>
-    /// 任务列表视图控件：每个任务一行，显示名称、大小、进度与状态；
+    /// 任务列表视图控件：每个任务一行，显示名称、大小、已下载与状态；
     /// 出错的工作线程等待后重新启动。调用来自工作线程。
     /// </summary>
     public class TaskListControl : ListView
     {
         private readonly object m_itemLock = new object();
-        private Dictionary<DTask, ListViewItem> m_Items = new Dictionary<DTask, ListViewItem>();
-
-        public TaskListControl()
-        {
-            this.View = View.Details;
-            this.Columns.Add("名称");
-            this.Columns.Add("大小");
-            this.Columns.Add("已下载");
-            this.Columns.Add("状态");
-        }
-
-        /// <summary>
-        /// 清空任务列表
-        /// </summary>
-        public new void Clear()
-        {
-            if (this.InvokeRequired)
-            {
-                this.Invoke(new NoArgCallBack(Clear));
-                return;
-            }
-            lock (m_itemLock)
-            {
-                m_Items.Clear();
-                this.Items.Clear();
-            }
-        }
 
         /// <summary>
         /// 任务不在列表中时添加，并刷新其显示
@@ -64,11 +36,16 @@ namespace Setup
             }
             lock (m_itemLock)
             {
-                ListViewItem item;
-                if (!m_Items.TryGetValue(task, out item))
+                ListViewItem item = null;
+                foreach (ListViewItem i in this.Items)
+                {
+                    if (i.Tag == task)
+                        item = i;
+                }
+                if (item == null)
                 {
                     item = new ListViewItem(new string[] { "", "", "", "" });
-                    m_Items.Add(task, item);
+                    item.Tag = task;
                     this.Items.Add(item);
                 }
                 item.SubItems[0].Text = task.Name;
@@ -92,7 +69,6 @@ namespace Setup
             thread.Start();
         }
 
-        private delegate void NoArgCallBack();
         private delegate void ShowTaskCallBack(DTask task, string state);
     }
 }

@@ -124,7 +124,7 @@ namespace Inst.Tests
         }
 
         [Fact]
-        public void HeldAndStoppedDownload_ResumesFromItsProgressFile()
+        public void HeldDownload_PausesAndGoesOn_StoppedOne_ResumesFromItsProgressFile()
         {
             byte[] content = TestServer.RandomBytes(400000);
             m_Server.DelayPerChunk = 20;
@@ -140,20 +140,24 @@ namespace Inst.Tests
             long held = task.DownloadSize;
             Thread.Sleep(500);
             Assert.Equal(held, task.DownloadSize);
+            download.TaskMag.Holding = false;
+            WaitFor(() => task.DownloadSize > held);
             download.Stop();
             download.Dispose();
-            WaitFor(() => download.TaskMag.LoadTaskData(data.ConfigFileName).DownloadSize == held);
+            Thread.Sleep(500);
+            long saved = download.TaskMag.LoadTaskData(data.ConfigFileName).DownloadSize;
+            Assert.True(saved > held);
 
             m_Server.DelayPerChunk = 0;
             Download again = new Download();
             DTask resumed = again.TaskMag.LoadTask(data.ConfigFileName);
-            Assert.Equal(held, resumed.DownloadSize);
+            Assert.Equal(saved, resumed.DownloadSize);
             again.Start();
             resumed.Start();
             WaitFor(() => resumed.TaskState == DTaskState.Completed);
             again.Dispose();
             Assert.Equal(content, File.ReadAllBytes(data.FileName));
-            Assert.Contains(m_Server.Requests, r => r == "resume.bin bytes=" + held + "-" + (content.Length - 1));
+            Assert.Contains(m_Server.Requests, r => r == "resume.bin bytes=" + saved + "-" + (content.Length - 1));
         }
 
         [Fact]
