@@ -916,7 +916,7 @@ namespace Setup
         {
             // Counts bytes received into memory, including data not yet written to disk.
             // IsCompleted and TaskWorkThreadCompleted use this count.
-            m_DownloadSize += e.Length;
+            System.Threading.Interlocked.Add(ref m_DownloadSize, e.Length);
             if (e_TaskWriteToMemoryStream != null)
             {
                 e_TaskWriteToMemoryStream(this, e);

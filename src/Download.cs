@@ -63,6 +63,7 @@ namespace Setup
 
         public void Stop()
         {
+            m_Running = false;
             foreach (DTask task in m_TaskMag.TaskList.ToArray())
             {
                 task.Stop();
@@ -82,8 +83,8 @@ namespace Setup
             Stopwatch watch = Stopwatch.StartNew();
             while (m_Running)
             {
-                m_TaskMag.EventProxy.DoEvents();
                 m_TaskMag.WriteToFiles();
+                m_TaskMag.EventProxy.DoEvents();
                 if (m_Running && watch.ElapsedMilliseconds >= 1000)
                 {
                     decimal speed = m_TaskMag.CurCount / 1024m / (decimal)watch.Elapsed.TotalSeconds;

@@ -143,17 +143,17 @@ namespace Inst.Tests
             download.TaskMag.Holding = false;
             WaitFor(() => task.DownloadSize > held);
             download.Stop();
-            download.Dispose();
             Thread.Sleep(500);
+            download.Dispose();
             long saved = download.TaskMag.LoadTaskData(data.ConfigFileName).DownloadSize;
             Assert.True(saved > held);
 
             m_Server.DelayPerChunk = 0;
             Download again = new Download();
-            DTask resumed = again.TaskMag.LoadTask(data.ConfigFileName);
+            again.AddDownloadTask(again.TaskMag.LoadTaskData(data.ConfigFileName));
+            DTask resumed = again.TaskMag.TaskList[0];
             Assert.Equal(saved, resumed.DownloadSize);
             again.Start();
-            resumed.Start();
             WaitFor(() => resumed.TaskState == DTaskState.Completed);
             again.Dispose();
             Assert.Equal(content, File.ReadAllBytes(data.FileName));
