@@ -248,7 +248,8 @@ namespace Setup
             if (m_State != DTaskState.Started && m_TaskMag != null)
             {
                 TaskInit();
-                StartAll();
+                if (m_State != DTaskState.Completed)
+                    StartAll();
             }
         }
         /// <summary>

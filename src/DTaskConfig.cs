@@ -625,6 +625,7 @@ namespace Setup
             // memory buffer are kept.
             this.e_Completed = null;
             this.e_Error = null;
+            this.e_Failed = null;
             this.e_Started = null;
             this.e_Stopped = null;
             this.e_TaskInit = null;
@@ -653,15 +654,22 @@ namespace Setup
                     IProtocolProvider provider = ProtocolProviderFactory.GetProvider(this.m_Location.URL);
                     System.IO.Stream ns;
                     RemoteFileInfo fileInfo = provider.GetFileInfo(this.m_Location, this.m_TaskConfigData.Proxy, out ns);
-                    onTaskInit(fileInfo);
-                    // The TaskInit handler or the default path must call SetConfigData, otherwise
-                    // the stream is not read.
-                    if (this.m_IsDataInitialized && this.IsCurrentRunning)
+                    try
                     {
-                        ThreadWork(ns);
+                        onTaskInit(fileInfo);
+                        // The TaskInit handler or the default path must call SetConfigData, otherwise
+                        // the stream is not read, only closed.
+                        if (this.m_IsDataInitialized && this.IsCurrentRunning)
+                        {
+                            ThreadWork(ns);
+                        }
+                    }
+                    finally
+                    {
+                        ns.Close();
                     }
                 }
-                else if ((this.EndIndex > -1 && this.CurMIndex < this.EndIndex) || this.EndIndex < 0 && !this.m_isCompleted)
+                else if ((this.EndIndex > -1 && this.CurMIndex <= this.EndIndex) || this.EndIndex < 0 && !this.m_isCompleted)
                 {
                     ////已初始化
                     IProtocolProvider provider = ProtocolProviderFactory.GetProvider(this.m_Location.URL);

@@ -293,10 +293,12 @@ namespace Setup
             {
                 // FileMode.Create truncates an existing file, so each save replaces the whole
                 // list.
-                FileStream myFileStream = new FileStream(fileName, FileMode.Create);
-                DTaskDataList myClassObj = this.m_TaskDataList;
-                serializer.Serialize(myFileStream, myClassObj);
-                myFileStream.Close();
+                using (FileStream myFileStream = new FileStream(fileName, FileMode.Create))
+                {
+                    DTaskDataList myClassObj = this.m_TaskDataList;
+                    serializer.Serialize(myFileStream, myClassObj);
+                    myFileStream.Close();
+                }
             }
             finally
             {
@@ -314,11 +316,14 @@ namespace Setup
             // FileMode.Open throws if the file is missing, and nothing here catches it, so the
             // exception reaches the caller of LoadTaskList. FileShare.Read lets other readers open
             // the file but no writer while it is open.
-            FileStream myFileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-            m_TaskDataList = (DTaskDataList)serializer.Deserialize(myFileStream);
-            myFileStream.Close();
-            // m_TaskList is not cleared here, so tasks from an earlier load stay and one new DTask
-            // is appended per loaded entry.
+            using (FileStream myFileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                m_TaskDataList = (DTaskDataList)serializer.Deserialize(myFileStream);
+                myFileStream.Close();
+            }
+            // The loaded list replaces the tasks of an earlier load, and one new DTask is added per
+            // loaded entry.
+            this.m_TaskList.Clear();
             foreach (DTaskData taskData in this.m_TaskDataList.TaskDataList)
             {
                 this.Add(taskData);
@@ -337,10 +342,12 @@ namespace Setup
             Monitor.Enter(m_taskFileLock);
             try
             {
-                FileStream myFileStream = new FileStream(task.ConfigFileName, FileMode.Create);
-                DTaskData myClassObj = task.TaskData;
-                serializer.Serialize(myFileStream, myClassObj);
-                myFileStream.Close();
+                using (FileStream myFileStream = new FileStream(task.ConfigFileName, FileMode.Create))
+                {
+                    DTaskData myClassObj = task.TaskData;
+                    serializer.Serialize(myFileStream, myClassObj);
+                    myFileStream.Close();
+                }
             }
             finally
             {
@@ -361,9 +368,11 @@ namespace Setup
                 // Any failure, including a missing file, bad XML or a throwing DTask constructor,
                 // ends up as a null return.
                 XmlSerializer serializer = new XmlSerializer(typeof(DTaskData));
-                FileStream myFileStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-                ret = new DTask(this, (DTaskData)serializer.Deserialize(myFileStream));
-                myFileStream.Close();
+                using (FileStream myFileStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    ret = new DTask(this, (DTaskData)serializer.Deserialize(myFileStream));
+                    myFileStream.Close();
+                }
                 return ret;
             }
             catch
@@ -379,9 +388,11 @@ namespace Setup
             {
                 // Like LoadTask, every exception is swallowed and null is returned.
                 XmlSerializer serializer = new XmlSerializer(typeof(DTaskData));
-                FileStream myFileStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-                ret = (DTaskData)serializer.Deserialize(myFileStream);
-                myFileStream.Close();
+                using (FileStream myFileStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    ret = (DTaskData)serializer.Deserialize(myFileStream);
+                    myFileStream.Close();
+                }
                 return ret;
             }
             catch

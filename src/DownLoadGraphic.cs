@@ -201,7 +201,7 @@ namespace Setup
             }
             else
             {
-                if (!text.Contains("("))
+                if (!this.labelMainProgramTip.Text.Contains("("))
                 {
                     this.labelMainProgramTip.Text = this.labelMainProgramTip.Text + "(" + text + ")";
                 }
@@ -305,7 +305,7 @@ namespace Setup
             }
             else
             {
-                if (!text.Contains("("))
+                if (!this.labelMainProgrmPlatTip.Text.Contains("("))
                 {
                     this.labelMainProgrmPlatTip.Text = this.labelMainProgrmPlatTip.Text + "(" + text + ")";
                 }
@@ -417,7 +417,7 @@ namespace Setup
             }
             else
             {
-                if (!text.Contains("("))
+                if (!this.labelWordPlatTip.Text.Contains("("))
                 {
                     this.labelWordPlatTip.Text = this.labelWordPlatTip.Text + "(" + text + ")";
                 }

@@ -99,7 +99,7 @@ namespace Setup
                 }
 
                 //创建目录没有的时候
-                if (!Directory.Exists(MainForm.SetupPath))
+                if (!string.IsNullOrEmpty(MainForm.SetupPath) && !Directory.Exists(MainForm.SetupPath))
                 {
                     // A missing folder is created before the checks below. If creation fails, the
                     // exception lands in the catch at the end.

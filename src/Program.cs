@@ -63,7 +63,14 @@ namespace Setup
                 //设置启动动作,确保以管理员身份运行
                 info.Verb = "runas";
                 //退出当前这个非管理员的程序运行
-                Process.Start(info);
+                try
+                {
+                    Process.Start(info);
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    // 用户取消或拒绝了提升权限
+                }
                 // Returning false makes Main exit without showing any window, so only the elevated
                 // copy started above goes on to the install check.
                 return false;

@@ -104,11 +104,12 @@ namespace Inst.Tests
         }
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void PartStoppedByAnError_IsRestarted_AndFinishes(bool refuseFirst)
+        [InlineData(true, 200000)]
+        [InlineData(false, 200000)]
+        [InlineData(false, 40961)]
+        public void PartStoppedByAnError_IsRestarted_AndFinishes(bool refuseFirst, int length)
         {
-            byte[] content = TestServer.RandomBytes(200000);
+            byte[] content = TestServer.RandomBytes(length);
             if (refuseFirst)
                 m_Server.FailFirst = 1;
             else
@@ -174,6 +175,13 @@ namespace Inst.Tests
             Assert.Equal(new[] { TestServer.Root + "a.bin", TestServer.Root + "b.bin" }, loaded.TaskList.Select(t => t.URL));
             Assert.Equal(mag.TaskList.Select(t => t.FileName), loaded.TaskList.Select(t => t.FileName));
             Assert.Equal(2, loaded.TaskList[1].Num);
+
+            DTaskMag other = new DTaskMag();
+            other.Add(Serve("c.bin", new byte[1], 1));
+            string otherFile = Path.Combine(m_Dir, "other.xml");
+            other.SaveTaskList(otherFile);
+            loaded.LoadTaskList(otherFile);
+            Assert.Equal(new[] { TestServer.Root + "c.bin" }, loaded.TaskList.Select(t => t.URL));
         }
     }
 }
