@@ -297,7 +297,6 @@ namespace Setup
                 {
                     DTaskDataList myClassObj = this.m_TaskDataList;
                     serializer.Serialize(myFileStream, myClassObj);
-                    myFileStream.Close();
                 }
             }
             finally
@@ -319,7 +318,6 @@ namespace Setup
             using (FileStream myFileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 m_TaskDataList = (DTaskDataList)serializer.Deserialize(myFileStream);
-                myFileStream.Close();
             }
             // The loaded list replaces the tasks of an earlier load, and one new DTask is added per
             // loaded entry.
@@ -346,7 +344,6 @@ namespace Setup
                 {
                     DTaskData myClassObj = task.TaskData;
                     serializer.Serialize(myFileStream, myClassObj);
-                    myFileStream.Close();
                 }
             }
             finally
@@ -371,7 +368,6 @@ namespace Setup
                 using (FileStream myFileStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     ret = new DTask(this, (DTaskData)serializer.Deserialize(myFileStream));
-                    myFileStream.Close();
                 }
                 return ret;
             }
@@ -391,7 +387,6 @@ namespace Setup
                 using (FileStream myFileStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     ret = (DTaskData)serializer.Deserialize(myFileStream);
-                    myFileStream.Close();
                 }
                 return ret;
             }
