@@ -181,22 +181,22 @@ namespace Setup
                 downmain.AddDownloadTask(data);
                 downmain.Completed += new EventHandler<DTaskEventArgs>(this.DownMain_Completed);
                 downmain.TaskMag.TaskInitialized += new EventHandler<TaskInitializedEventArgs>(this.TaskMagMain_TaskInitialized);
-                downmain.TaskMag.TaskError += new EventHandler<TaskErrorEventArgs>(this.DownMain_TaskError);
-                downmain.SpeekChange += new Download.SpeedEventHandler(this.DownMain_SpeekChange);
+                downmain.TaskMag.TaskError += new EventHandler<TaskErrorEventArgs>(this.TaskMag_TaskError);
+                downmain.SpeedChange += new Download.SpeedEventHandler(this.DownMain_SpeedChange);
                 downmain.Start();
             }
          
         }
         private void TaskMagMain_TaskInitialized(object sender, TaskInitializedEventArgs e)
         {
-            this.MainInitShow((((float)e.RemoteFile.FileSize) / 1024f / 1024f).ToString("F2") + "MB");
+            this.MainInitShow((e.RemoteFile.FileSize / 1024f / 1024f).ToString("F2") + "MB");
         }
 
         private void MainInitShow(string text)
         {
             if (this.InvokeRequired)
             {
-                MainInitCallBack callBack = new MainInitCallBack(MainInitShow);
+                InitShowCallBack callBack = new InitShowCallBack(MainInitShow);
                 this.Invoke(callBack, text);
             }
             else
@@ -217,11 +217,11 @@ namespace Setup
             this.ChangeProcess(0, 100);
         }
 
-        private void DownMain_SpeekChange(object sender, SpeedEventArgs e)
+        private void DownMain_SpeedChange(object sender, SpeedEventArgs e)
         {
             int speed = (int)e.Speed;
             DTask task = downmain.TaskMag.TaskList[0];
-            int value = (int)((float)task.DownloadSize / (float)task.Size * 100f);
+            int value = (int)((float)task.DownloadSize / task.Size * 100f);
             this.ChangeProcess(speed, value);
         }
 
@@ -278,8 +278,8 @@ namespace Setup
                     downframe.AddDownloadTask(data);
                     downframe.Completed += new EventHandler<DTaskEventArgs>(this.DownFrame_Completed);
                     downframe.TaskMag.TaskInitialized += new EventHandler<TaskInitializedEventArgs>(this.DownFrame_TaskInitialized);
-                    downframe.TaskMag.TaskError += new EventHandler<TaskErrorEventArgs>(this.DownMain_TaskError);
-                    downframe.SpeekChange += new Download.SpeedEventHandler(this.DownFrame_SpeekChange);
+                    downframe.TaskMag.TaskError += new EventHandler<TaskErrorEventArgs>(this.TaskMag_TaskError);
+                    downframe.SpeedChange += new Download.SpeedEventHandler(this.DownFrame_SpeedChange);
                     downframe.Start();
                 }
                 else
@@ -293,14 +293,14 @@ namespace Setup
 
         private void DownFrame_TaskInitialized(object sender, TaskInitializedEventArgs e)
         {
-            this.FrameInitShow((((float)e.RemoteFile.FileSize) / 1024f / 1024f).ToString("F2") + "MB");
+            this.FrameInitShow((e.RemoteFile.FileSize / 1024f / 1024f).ToString("F2") + "MB");
         }
 
         private void FrameInitShow(string text)
         {
             if (this.InvokeRequired)
             {
-                MainInitCallBack callBack = new MainInitCallBack(FrameInitShow);
+                InitShowCallBack callBack = new InitShowCallBack(FrameInitShow);
                 this.Invoke(callBack, text);
             }
             else
@@ -317,30 +317,30 @@ namespace Setup
             downframe.Dispose();
             CommonConst.IsNetFrameWorkOk = true;
             CommonConst.IsDownloadding = false;
-            this.ChangeFromProcess(0, 100);
+            this.ChangeFrameProcess(0, 100);
         }
 
-        private void DownMain_TaskError(object sender, TaskErrorEventArgs e)
+        private void TaskMag_TaskError(object sender, TaskErrorEventArgs e)
         {
             MessageBox.Show("下载文件失败，原因：“" + e.Error.Message + "”", "安装提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification);
 
         }
 
-        private void DownFrame_SpeekChange(object sender, SpeedEventArgs e)
+        private void DownFrame_SpeedChange(object sender, SpeedEventArgs e)
         {
             int speed = (int)e.Speed;
             DTask task = downframe.TaskMag.TaskList[0];
-            int value = (int)((float)task.DownloadSize / (float)task.Size * 100f);
-            this.ChangeFromProcess(speed, value);
+            int value = (int)((float)task.DownloadSize / task.Size * 100f);
+            this.ChangeFrameProcess(speed, value);
         }
 
-        public void ChangeFromProcess(int speed, int processvalue)
+        public void ChangeFrameProcess(int speed, int processvalue)
         {
             if (!this.IsDisposed)
             {
                 if (this.InvokeRequired)
                 {
-                    ProcessCallBack callBack = new ProcessCallBack(ChangeFromProcess);
+                    ProcessCallBack callBack = new ProcessCallBack(ChangeFrameProcess);
                     this.Invoke(callBack, speed, processvalue);
                 }
                 else
@@ -388,8 +388,8 @@ namespace Setup
                     downvsto.AddDownloadTask(data);
                     downvsto.Completed += new EventHandler<DTaskEventArgs>(this.DownVsto_Completed);
                     downvsto.TaskMag.TaskInitialized += new EventHandler<TaskInitializedEventArgs>(this.DownVsto_TaskInitialized);
-                    downvsto.TaskMag.TaskError += new EventHandler<TaskErrorEventArgs>(this.DownMain_TaskError);
-                    downvsto.SpeekChange += new Download.SpeedEventHandler(this.DownVsto_SpeekChange);
+                    downvsto.TaskMag.TaskError += new EventHandler<TaskErrorEventArgs>(this.TaskMag_TaskError);
+                    downvsto.SpeedChange += new Download.SpeedEventHandler(this.DownVsto_SpeedChange);
                     downvsto.Start();
                 }
                 else
@@ -406,13 +406,13 @@ namespace Setup
 
         private void DownVsto_TaskInitialized(object sender, TaskInitializedEventArgs e)
         {
-            this.VstoInitShow((((float)e.RemoteFile.FileSize) / 1024f / 1024f).ToString("F2") + "MB");
+            this.VstoInitShow((e.RemoteFile.FileSize / 1024f / 1024f).ToString("F2") + "MB");
         }
         private void VstoInitShow(string text)
         {
             if (this.InvokeRequired)
             {
-                MainInitCallBack callBack = new MainInitCallBack(VstoInitShow);
+                InitShowCallBack callBack = new InitShowCallBack(VstoInitShow);
                 this.Invoke(callBack, text);
             }
             else
@@ -437,11 +437,11 @@ namespace Setup
 
 
 
-        private void DownVsto_SpeekChange(object sender, SpeedEventArgs e)
+        private void DownVsto_SpeedChange(object sender, SpeedEventArgs e)
         {
             int speed = (int)e.Speed;
             DTask task = downvsto.TaskMag.TaskList[0];
-            int value = (int)((float)task.DownloadSize / (float)task.Size * 100f);
+            int value = (int)((float)task.DownloadSize / task.Size * 100f);
             this.VstoChangeProcess(speed, value);
         }
 
@@ -481,8 +481,8 @@ namespace Setup
         }
 
         #region 委托相关
-        private delegate void ProcessCallBack(int per, int processvalue);
-        private delegate void MainInitCallBack(string text);
+        private delegate void ProcessCallBack(int speed, int processvalue);
+        private delegate void InitShowCallBack(string text);
         private delegate void NoMethodCallBack();
         #endregion
     }

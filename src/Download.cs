@@ -37,7 +37,7 @@ namespace Setup
         /// <summary>
         /// 约每秒一次，速度单位为KB/s
         /// </summary>
-        public event SpeedEventHandler SpeekChange;
+        public event SpeedEventHandler SpeedChange;
         #endregion
 
         #region 方法
@@ -91,9 +91,9 @@ namespace Setup
                     m_TaskMag.CurCount = 0;
                     watch.Reset();
                     watch.Start();
-                    if (SpeekChange != null)
+                    if (SpeedChange != null)
                     {
-                        SpeekChange(this, new SpeedEventArgs(decimal.Round(speed, 2)));
+                        SpeedChange(this, new SpeedEventArgs(decimal.Round(speed, 2)));
                     }
                 }
                 Thread.Sleep(100);
