@@ -14,7 +14,7 @@ namespace Setup
     {
         #region 线程自动跟新显示
 
-        private delegate void AppenTextCallBack(string text);
+        private delegate void AppendTextCallBack(string text);
         private delegate void ProcessCallBack(int per);
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Setup
         {
             if (this.labelShowTitle.InvokeRequired)
             {
-                AppenTextCallBack pc = new AppenTextCallBack(AppendText);
+                AppendTextCallBack pc = new AppendTextCallBack(AppendText);
                 this.Invoke(pc, new object[] { text });
             }
             else
@@ -46,18 +46,18 @@ namespace Setup
             }
         }
 
-        public void ChangeProcess(int persion)
+        public void ChangeProcess(int percent)
         {
             // Same routing as AppendText. The value must lie between the bar's Minimum and
             // Maximum, or the setter throws.
             if (this.progressBarSetup.InvokeRequired)
             {
                 ProcessCallBack pc = new ProcessCallBack(ChangeProcess);
-                this.Invoke(pc, new object[] { persion });
+                this.Invoke(pc, new object[] { percent });
             }
             else
             {
-                this.progressBarSetup.Value = persion;
+                this.progressBarSetup.Value = percent;
             }
         }
         #endregion
@@ -76,7 +76,7 @@ namespace Setup
         {
             if (this.folderBrowserDialogSetup.ShowDialog() == DialogResult.OK)
             {
-                // The game's own subfolder is appended to the chosen folder, and the shared path
+                // The program's own subfolder is appended to the chosen folder, and the shared path
                 // is updated at once.
                 this.textBoxSetupPath.Text = this.folderBrowserDialogSetup.SelectedPath + @"\ChineseChecker";
                 MainForm.SetupPath = this.textBoxSetupPath.Text;
@@ -125,7 +125,7 @@ namespace Setup
                 {
                     if (MessageBox.Show("安装目录需要清空，确定要清空吗？", "提示", MessageBoxButtons.YesNo) == DialogResult.Yes)
                     {
-                      DelectDir(MainForm.SetupPath);
+                      DeleteDir(MainForm.SetupPath);
                     }
                    
                 }
@@ -154,7 +154,7 @@ namespace Setup
         /// 删除所有文件和文件夹
         /// </summary>
         /// <param name="srcPath">文件夹的物理路径</param>
-        public bool DelectDir(string srcPath)
+        public bool DeleteDir(string srcPath)
         {
             try
             {
@@ -201,8 +201,7 @@ namespace Setup
                         while ((theEntry = s.GetNextEntry()) != null)
                         {
                             string directoryName = "";
-                            string pathToZip = "";
-                            pathToZip = theEntry.Name;
+                            string pathToZip = theEntry.Name;
                             AppendText(pathToZip);
                             if (pathToZip != "")
                                 directoryName = Path.GetDirectoryName(pathToZip) + @"\";
