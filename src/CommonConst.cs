@@ -7,7 +7,7 @@ namespace Setup
     {
         #region 成员变量
         private static bool s_IsRunningOK;
-        private static bool s_IsDownloadding;
+        private static bool s_IsDownloading;
         private static bool s_IsDownloadMainProgramFile;
         private static bool s_IsNetFrameWorkOk;
         private static bool s_IsVSTOOk;
@@ -30,10 +30,10 @@ namespace Setup
         /// <summary>
         /// 正在下载
         /// </summary>
-        public static bool IsDownloadding
+        public static bool IsDownloading
         {
-            get { return s_IsDownloadding; }
-            set { s_IsDownloadding = value; }
+            get { return s_IsDownloading; }
+            set { s_IsDownloading = value; }
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace Setup
         /// <summary>
         /// 所有任务的已下载字节数总数。
         /// </summary>
-        private long m_TotleCount;
+        private long m_TotalCount;
 
         /// <summary>
         /// 当前管理器中所有任务的已下载字节数总数。
@@ -145,15 +145,15 @@ namespace Setup
         }
         #endregion
 
-        #region TotleCount属性实现
+        #region TotalCount属性实现
         /// <summary>
         /// 所有任务的已下载字节数总数。
         /// </summary>
-        public long TotleCount
+        public long TotalCount
         {
             get
             {
-                return m_TotleCount;
+                return m_TotalCount;
             }
         }
         #endregion
@@ -173,7 +173,7 @@ namespace Setup
             set
             {
                 // Only this counter can be set from outside, so a caller can reset it for
-                // statistics without affecting MemoryCount or TotleCount.
+                // statistics without affecting MemoryCount or TotalCount.
                 m_CurCount = value;
             }
         }
@@ -295,8 +295,7 @@ namespace Setup
                 // list.
                 using (FileStream myFileStream = new FileStream(fileName, FileMode.Create))
                 {
-                    DTaskDataList myClassObj = this.m_TaskDataList;
-                    serializer.Serialize(myFileStream, myClassObj);
+                    serializer.Serialize(myFileStream, this.m_TaskDataList);
                 }
             }
             finally
@@ -342,8 +341,7 @@ namespace Setup
             {
                 using (FileStream myFileStream = new FileStream(task.ConfigFileName, FileMode.Create))
                 {
-                    DTaskData myClassObj = task.TaskData;
-                    serializer.Serialize(myFileStream, myClassObj);
+                    serializer.Serialize(myFileStream, task.TaskData);
                 }
             }
             finally
@@ -617,10 +615,10 @@ namespace Setup
         {
             // All three counters grow by the same length, but only m_MemoryCount shrinks on a
             // flush. For example, two 4096-byte writes and one 8192-byte flush leave MemoryCount
-            // at 0 and TotleCount at 8192.
+            // at 0 and TotalCount at 8192.
             this.m_CurCount += e.Length;
             this.m_MemoryCount += e.Length;
-            this.m_TotleCount += e.Length;
+            this.m_TotalCount += e.Length;
         }
 
         private void onTaskCompleted(object sender, DTaskEventArgs e)

@@ -56,7 +56,7 @@ namespace Setup
            
             while (!CommonConst.IsRunningOK)
             {
-                if (!CommonConst.IsDownloadding)
+                if (!CommonConst.IsDownloading)
                 {
                     if (!CommonConst.IsDownloadMainProgramFile)
                     {
@@ -130,7 +130,7 @@ namespace Setup
             {
                 this.labelMainProgrmPlat.Text = "【 √ 】";
                 CommonConst.IsNetFrameWorkOk = true;
-                CommonConst.IsDownloadding = false;
+                CommonConst.IsDownloading = false;
             }
             
            
@@ -147,7 +147,7 @@ namespace Setup
             {
                 this.labelWordPlat.Text = "【 √ 】";
                 CommonConst.IsVSTOOk = true;
-                CommonConst.IsDownloadding = false;
+                CommonConst.IsDownloading = false;
             }
 
         }
@@ -157,7 +157,7 @@ namespace Setup
         private Download downmain = new Download();
         private void StartingDownloadingMainProgram(string url)
         {
-            CommonConst.IsDownloadding = true;
+            CommonConst.IsDownloading = true;
             string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "downloadmain"+DateTime.Now.ToString("yyyyMMddHH")+".zip");
             CommonConst.MainProgramFile = file;
             if (File.Exists(file))
@@ -165,7 +165,7 @@ namespace Setup
                 this.downmain.Stop();
                 this.downmain.Dispose();
                 CommonConst.IsDownloadMainProgramFile = true;
-                CommonConst.IsDownloadding = false;
+                CommonConst.IsDownloading = false;
                 this.ChangeProcess(0, 100);
             }
             else
@@ -213,7 +213,7 @@ namespace Setup
             this.downmain.Stop();
             this.downmain.Dispose();
             CommonConst.IsDownloadMainProgramFile = true;
-            CommonConst.IsDownloadding = false;
+            CommonConst.IsDownloading = false;
             this.ChangeProcess(0, 100);
         }
 
@@ -260,7 +260,7 @@ namespace Setup
         private void StartingDownloadNetFramework(string url)
         {
             if(!CommonConst.IsNetFrameWorkOk){
-                CommonConst.IsDownloadding = true;
+                CommonConst.IsDownloading = true;
                 string[] strs = url.Split('/');
                 string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), strs[strs.Length - 1]);
 
@@ -285,7 +285,7 @@ namespace Setup
                 else
                 {
                     CommonConst.IsDownloadMainProgramFile = true;
-                    CommonConst.IsDownloadding = false;
+                    CommonConst.IsDownloading = false;
                     this.SetNetFrameworkIsOk();
                 }
             }
@@ -316,7 +316,7 @@ namespace Setup
         {
             downframe.Dispose();
             CommonConst.IsNetFrameWorkOk = true;
-            CommonConst.IsDownloadding = false;
+            CommonConst.IsDownloading = false;
             this.ChangeFrameProcess(0, 100);
         }
 
@@ -370,7 +370,7 @@ namespace Setup
         {
             if (!CommonConst.IsInstalledVSTOok)
             {
-                CommonConst.IsDownloadding = true;
+                CommonConst.IsDownloading = true;
                 string[] strs = url.Split('/');
                 string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), strs[strs.Length - 1]);
                 CommonConst.VstoFile = file;
@@ -395,7 +395,7 @@ namespace Setup
                 else
                 {
                     
-                    CommonConst.IsDownloadding = false;
+                    CommonConst.IsDownloading = false;
                     CommonConst.IsVSTOOk = true;
                     CommonConst.IsInstalledVSTOok = true;
                     this.SetVSTOIsOk();
@@ -431,7 +431,7 @@ namespace Setup
         {
             downvsto.Dispose();
             CommonConst.IsVSTOOk = true;
-            CommonConst.IsDownloadding = false;
+            CommonConst.IsDownloading = false;
             this.VstoChangeProcess(0, 100);
         }
 

@@ -40,7 +40,7 @@ namespace Inst.Tests
                 foreach (string file in Directory.GetFiles(Path.GetTempPath(), pattern))
                     File.Delete(file);
             CommonConst.IsRunningOK = false;
-            CommonConst.IsDownloadding = false;
+            CommonConst.IsDownloading = false;
             CommonConst.IsDownloadMainProgramFile = false;
             CommonConst.IsNetFrameWorkOk = false;
             CommonConst.IsVSTOOk = false;
