@@ -194,14 +194,14 @@ namespace Setup
             get { return m_State; }
             set
             {
-                DTaskState m = m_State;
+                DTaskState oldState = m_State;
                 m_State = value;
 
                 TaskStateChangedEventArgs a = null;
 
                 if (e_TaskStateChanged != null)
                 {
-                    a = new TaskStateChangedEventArgs(m, m_State);
+                    a = new TaskStateChangedEventArgs(oldState, m_State);
                     e_TaskStateChanged(this, a);
                 }
 
@@ -822,7 +822,6 @@ namespace Setup
 
         private void TaskWorkThreadCompleted(object sender, DTaskEventArgs e)
         {
-            DTaskConfig dtc = (DTaskConfig)sender;
             // Flushes this part's buffered data before the totals are compared. It runs on every
             // part completion, not just the last.
             WriteToFile();

@@ -721,8 +721,8 @@ namespace Setup
                     // Each read is capped at the bytes left in a known range, so data never goes
                     // past EndIndex. With EndIndex 999 and CurMIndex 900 at most 100 bytes are
                     // read, and with an unknown size always 512.
-                    int pos = this.EndIndex > 0 && 512 > (int)(1 + this.EndIndex - this.CurMIndex)
-                        ? (int)(1 + this.EndIndex - this.CurMIndex) : 512;
+                    int pos = this.EndIndex > 0 && buf.Length > (int)(1 + this.EndIndex - this.CurMIndex)
+                        ? (int)(1 + this.EndIndex - this.CurMIndex) : buf.Length;
                     pos = ns.Read(buf, 0, pos);
                     if (pos > 0)
                     {
