@@ -21,19 +21,18 @@ namespace Setup
             // same timeout and proxy handling.
             if (this is HttpProtocolProvider)
             {
-                HttpWebRequest request2 = (HttpWebRequest)HttpWebRequest.Create(location.URL);
-                request2.Referer = location.Referer;
+                HttpWebRequest httpRequest = (HttpWebRequest)HttpWebRequest.Create(location.URL);
+                httpRequest.Referer = location.Referer;
                 // Milliseconds, so 5000 is a 5 second limit.
-                request2.Timeout = 5000;
-                SetProxy(request2, proxy);
-                request = request2;
+                httpRequest.Timeout = 5000;
+                SetProxy(httpRequest, proxy);
+                request = httpRequest;
             }
             else
             {
-                WebRequest request2 = WebRequest.Create(location.URL);
-                request2.Timeout = 5000; 
-                SetProxy(request2, proxy);
-                request = request2;
+                request = WebRequest.Create(location.URL);
+                request.Timeout = 5000; 
+                SetProxy(request, proxy);
             }
             return request;
         }

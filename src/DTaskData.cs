@@ -188,7 +188,7 @@ namespace Setup
         }
                 private string _uuid;
         /**
-         * 唯有id
+         * 唯一id
          */ 
         public string UUID
         {
